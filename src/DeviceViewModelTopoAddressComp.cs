@@ -6,15 +6,49 @@ namespace CFEthNetworkUiWpf
 {
     // Comparers used to customize the sort done when sorting columns in tables
 
-    internal class DeviceViewModelTopoAddressComp : IComparer<DeviceViewModel>
+    /// <summary>
+    /// Orders devices by the numeric topology order rather than by the address text, so sorting
+    /// follows the network topology.
+    /// </summary>
+    class DeviceViewModelTopoAddressComp : IComparer<DeviceViewModel>
     {
         /// <summary>
-        /// Orders view models by their device's TopoAddress only. Either argument being null, or
-        /// having a null Device, throws.
+        /// Compares the topo addresses of two devices.
         /// </summary>
-        public int Compare(DeviceViewModel aDeviceViewModel1, DeviceViewModel aDeviceViewModel2)
+        /// <param name="aDevice1">First device</param>
+        /// <param name="aDevice2">Second device</param>
+        /// <returns>-1,0,1</returns>
+        public int Compare(DeviceViewModel aDevice1, DeviceViewModel aDevice2)
         {
-            return aDeviceViewModel1.Device.TopoAddress.CompareTo(aDeviceViewModel2.Device.TopoAddress);
+            if (null == aDevice1 &&  null == aDevice2)
+            {
+                return 0;
+            }
+
+            // A null device sorts before any real device; two nulls compare equal.
+            if (null == aDevice1)
+            {
+                return -1;
+            }
+
+            if (null == aDevice2)
+            {
+                return 1;
+            }
+
+            if (aDevice1.TopoAddress == aDevice2.TopoAddress)
+            {
+                return 0;
+            }
+
+            uint lDividerCount;
+
+            uint lTopoOrder1 = TopoAddTopoOrderConv.Convert(aDevice1.TopoAddress, aDevice1.TopologicalAddressMask, out lDividerCount);
+            uint lTopoOrder2 = TopoAddTopoOrderConv.Convert(aDevice2.TopoAddress, aDevice2.TopologicalAddressMask, out lDividerCount);
+
+            // Never returns 0 here, even when two different addresses convert to the same order;
+            // ties then land on the second device's side.
+            return lTopoOrder1 < lTopoOrder2 ? -1 : 1;
         }
     }
 }

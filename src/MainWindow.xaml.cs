@@ -12,11 +12,11 @@ using System.Windows.Media.Imaging;
 using System.Windows.Automation.Provider;
 using System.Windows.Resources;
 using Microsoft.Win32;
-using DataGridColumn = Microsoft.Windows.Controls.DataGridColumn;
-using DataGridRow = Microsoft.Windows.Controls.DataGridRow;
-using DataGridCell = Microsoft.Windows.Controls.DataGridCell;
-using DataGridSelectionMode = Microsoft.Windows.Controls.DataGridSelectionMode;
-using DataGridColumnHeader = Microsoft.Windows.Controls.Primitives.DataGridColumnHeader;
+using DataGridColumn = System.Windows.Controls.DataGridColumn;
+using DataGridRow = System.Windows.Controls.DataGridRow;
+using DataGridCell = System.Windows.Controls.DataGridCell;
+using DataGridSelectionMode = System.Windows.Controls.DataGridSelectionMode;
+using DataGridColumnHeader = System.Windows.Controls.Primitives.DataGridColumnHeader;
 
 
 namespace CFEthNetworkUiWpf
@@ -44,6 +44,16 @@ namespace CFEthNetworkUiWpf
         {
 
             InitializeComponent();
+
+            // Column i shows the visible property i under its visual name; the Subtype column's
+            // header also holds the filter combo, filled by FillAutoFilterHeaderCombo.
+            for (int i = 0; i != deviceDataGrid.Columns.Count; ++i)
+            {
+                deviceDataGrid.Columns[i].Header = DeviceViewModel.GetPropertyVisualName(i);
+            }
+            AutoFilterHeader subtypeHeader = new AutoFilterHeader();
+            subtypeHeader.FilterCombo.SelectionChanged += OnSubtypeFilterChanged;
+            deviceDataGrid.Columns[DeviceViewModel.GetPropertyIndex("Subtype")].Header = subtypeHeader;
 
             // set the Title
             this.Title = CFEthNetworkUiWpfDataModel.Resources.GetString("NetworkEditorTitle");
@@ -132,6 +142,60 @@ namespace CFEthNetworkUiWpf
             {
                 OnExpandCollapseImpl(e.SelectedDevice, e.Expand, e.Show, true);
             }
+        }
+
+        /// <summary>
+        /// The ToggleButton of column 0 expands or collapses its row's branch, whether it is clicked
+        /// or switched by SelectCell or OnVisibilityChanged. Its IsChecked="True" is set while the
+        /// row is built, before the row is loaded: that change is no request.
+        /// </summary>
+        private void OnToggleChanged(object sender, RoutedEventArgs e)
+        {
+            ToggleButton toggleBtn = (ToggleButton)sender;
+            if (toggleBtn.IsLoaded)
+            {
+                ExpandCollapseCommand.Execute(new ExpandCollapseArgs((DeviceViewModel)toggleBtn.DataContext, toggleBtn.IsChecked == true, new VisibilityFunctor(deviceDataGrid).Action));
+            }
+        }
+
+        /// <summary>
+        /// A chosen entry of the Subtype filter combo filters the rows; the combo's clearing in
+        /// FillAutoFilterHeaderCombo leaves no entry and does nothing.
+        /// </summary>
+        private void OnSubtypeFilterChanged(object sender, SelectionChangedEventArgs e)
+        {
+            ComboBox filterCombo = (ComboBox)sender;
+            if (filterCombo.SelectedItem != null)
+            {
+                VisibilityChangedCommand.Execute(new VisibilityChangedArgs("Subtype", (string)filterCombo.SelectedItem, new VisibilityFunctor(deviceDataGrid).Action));
+            }
+        }
+
+        /// <summary>
+        /// The view model refuses the edit of a route entry or of a property that is not editable.
+        /// </summary>
+        private void deviceDataGrid_BeginningEdit(object sender, DataGridBeginningEditEventArgs e)
+        {
+            string propertyName = DeviceViewModel.GetPropertyName(deviceDataGrid.Columns.IndexOf(e.Column));
+            NetworkRootViewModel.BeginningEditCommand.Execute(new EditArgs((DeviceViewModel)e.Row.Item, propertyName, cancel => e.Cancel = cancel));
+        }
+
+        /// <summary>
+        /// The view model checks the typed text; a refused text is replaced by the old value from
+        /// the device before the cell commits it.
+        /// </summary>
+        private void deviceDataGrid_CellEditEnding(object sender, DataGridCellEditEndingEventArgs e)
+        {
+            string propertyName = DeviceViewModel.GetPropertyName(deviceDataGrid.Columns.IndexOf(e.Column));
+            TextBox textBox = (TextBox)e.EditingElement;
+            Action<bool> cancelAction = cancel =>
+                {
+                    if (cancel)
+                    {
+                        textBox.GetBindingExpression(TextBox.TextProperty).UpdateTarget();
+                    }
+                };
+            NetworkRootViewModel.EditEndingCommand.Execute(new EditEndingArgs((DeviceViewModel)e.Row.Item, propertyName, textBox.Text, cancelAction));
         }
 
         /// <summary>

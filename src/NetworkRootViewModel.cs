@@ -196,9 +196,10 @@ namespace CFEthNetworkUiWpf
             foreach (DeviceViewModel lDeviceVr in lRouters)
             {
                 List<DeviceViewModel> lRoutes = new List<DeviceViewModel>();
-                lRoutes = Devices.Where(device => device.ParentId == lDeviceVr.Id).ToList();
-                // Route entries go after the router and all of its direct children; a router at
-                // index 4 with 2 children gets its first route at index 7.
+                // Devices is in tree order here: the devices below the router directly follow it.
+                lRoutes = Devices.Skip(Devices.IndexOf(lDeviceVr) + 1).TakeWhile(device => device.TreeLevel > lDeviceVr.TreeLevel).ToList();
+                // Route entries go after the router and all of the devices below it; a router at
+                // index 4 with 2 devices below it gets its first route at index 7.
                 int lInsertIndex = Devices.IndexOf(lDeviceVr) + lRoutes.Count + 1;
 
                 if (lDeviceVr.HasRoutingFunction)
