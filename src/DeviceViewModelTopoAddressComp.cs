@@ -46,9 +46,8 @@ namespace CFEthNetworkUiWpf
             uint lTopoOrder1 = TopoAddTopoOrderConv.Convert(aDevice1.TopoAddress, aDevice1.TopologicalAddressMask, out lDividerCount);
             uint lTopoOrder2 = TopoAddTopoOrderConv.Convert(aDevice2.TopoAddress, aDevice2.TopologicalAddressMask, out lDividerCount);
 
-            // Never returns 0 here, even when two different addresses convert to the same order;
-            // ties then land on the second device's side.
-            return lTopoOrder1 < lTopoOrder2 ? -1 : 1;
+            // Two different addresses of the same order, such as 1.2 and 1.2.0, compare equal.
+            return lTopoOrder1 < lTopoOrder2 ? -1 : (lTopoOrder1 > lTopoOrder2 ? 1 : 0);
         }
     }
 }

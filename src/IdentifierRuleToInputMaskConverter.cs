@@ -14,13 +14,13 @@ namespace CFEthNetworkUiWpf
         private const string sDefaultMask = @"^\w{0,16}$";
         // Matcher at the start of the string: one or more letters followed by a "_".
         private const string sIdentifierPrefixPattern = @"^[a-zA-Z]+_";
-        // Matcher for digits and digit ranges
-        private static readonly Regex sDigitRgx = new Regex(@"(\[\d-\d\])|(\d)");
+        // Matcher for digit tokens (\d) and digit ranges
+        private static readonly Regex sDigitRgx = new Regex(@"(\[\d-\d\])|(\\d)");
 
         /// <summary>
         /// Output is always a regex string: anchors stripped from the rule, prefix kept, every
-        /// digit or range like [0-9] made optional. Example: ^cf_\d_d_\d$ gives ^cf_\d?_d?_\d?$, so
-        /// a partly typed value still matches.
+        /// digit token \d or range like [0-9] made optional. Example: ^cf_\d_d_\d$ gives
+        /// ^cf_\d?_d_\d?$, so a partly typed value still matches.
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {

@@ -859,6 +859,7 @@ namespace CFEthNetworkUiWpf
             if (regKey != null)
             {
                 lcid = (int)regKey.GetValue("LCID");
+                regKey.Close();
             }
             else
             {

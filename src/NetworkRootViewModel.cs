@@ -163,6 +163,11 @@ namespace CFEthNetworkUiWpf
             //--the new ViewModels, from the data model.
             //--This will work around some exceptional cases in which devices are 
             //--removed from the collection
+            // Clear raises Reset without the old items: their handlers are detached here.
+            foreach (DeviceViewModel lOldDeviceVm in Devices)
+            {
+                lOldDeviceVm.PropertyChanged -= this.Device_PropertyChanged;
+            }
             Devices.Clear();
 
             //--New code BUG #522046,#502418
@@ -295,9 +300,8 @@ namespace CFEthNetworkUiWpf
                                     // the child moves later positions down by one.
                                     int lNewIndex = lInsertIndex > lChildIndex ? lInsertIndex : lInsertIndex + 1;
                                     Devices.Remove(lChildVm); 
-                                    // Children are placed two levels below the routed device's
-                                    // level, not one.
-                                    lChildVm.TreeLevel = lDeviceVm.TreeLevel + 2;
+                                    // Children are placed one level below the routed device.
+                                    lChildVm.TreeLevel = lDeviceVm.TreeLevel + 1;
                                     Devices.Insert(lNewIndex, lChildVm);
                                 }
                             }
@@ -352,14 +356,15 @@ namespace CFEthNetworkUiWpf
             {
                 //--for all other devices call UpdateDevices() first
                 this.UpdateDevices();
+                // The rebuild replaced every view model: go on with the device's new one.
+                deviceVm = (DeviceViewModel)FindDevice(deviceVm.Id);
                 IsAnyPropertyChanged = true;
                 // Raised without a null check, so a subscriber must be attached before any device
                 // property changes.
                 DevicesModified();
             }
 
-            // Runs after a possible rebuild, so the sender may no longer be in Devices and IndexOf
-            // can return -1.
+            // Runs after a possible rebuild, with the view model that is in Devices now.
             if (e.PropertyName == "TopoAddress")
             {
                 OnTopoAddressChanged(deviceVm);

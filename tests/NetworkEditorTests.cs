@@ -140,7 +140,7 @@ namespace CFEthNetworkUiWpf.Tests
         }
 
         [Fact]
-        public void TopoAddressChange_MovesTheCraAmongItsSiblings()
+        public void TopoAddressChange_MovesTheDeviceAmongItsSiblings()
         {
             NetworkRootViewModel lViewModel = Load(
                 "<Network>" +
@@ -148,12 +148,17 @@ namespace CFEthNetworkUiWpf.Tests
                 "<Device Id='2' ParentId='1' Name='A' Subtype='CRA' TopoAddress='1.1.0' TopologicalAddressMask='255.15.15' />" +
                 "<Device Id='3' ParentId='1' Name='B' Subtype='CRA' TopoAddress='1.2.0' TopologicalAddressMask='255.15.15' />" +
                 "<Device Id='4' ParentId='1' Name='C' Subtype='CRA' TopoAddress='1.10.0' TopologicalAddressMask='255.15.15' />" +
+                "<Device Id='5' ParentId='1' Name='D' Subtype='Switch' TopoAddress='1.11.0' TopologicalAddressMask='255.15.15' />" +
                 "</Network>");
+
+            // Not a CRA and not ready: the rows are rebuilt before the move
+            Row(lViewModel, "D").TopoAddress = "1.0.0";
+            Assert.Equal("CPU:0 D:1 A:1 B:1 C:1", Rows(lViewModel));
 
             Row(lViewModel, "A").TopoAddress = "1.3.0";
 
-            Assert.Equal("CPU:0 B:1 A:1 C:1", Rows(lViewModel));
-            Assert.Equal(new[] { 2 }, mMovedRows);
+            Assert.Equal("CPU:0 D:1 B:1 A:1 C:1", Rows(lViewModel));
+            Assert.Equal(new[] { 1, 3 }, mMovedRows);
         }
 
         [Fact]
